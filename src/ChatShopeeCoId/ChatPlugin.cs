@@ -1,5 +1,5 @@
 using ChatManagerShared;
-using ChatManagerShared.ChatM;
+using static ChatManagerShared.ChatM;
 using Newtonsoft.Json;
 
 namespace ChatShopeeCoId;

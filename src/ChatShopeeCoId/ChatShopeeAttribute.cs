@@ -1,6 +1,3 @@
-using ChatShopeeCoId.Extensions;
-using ChatShopeeCoId.Services.AdminParameter;
-using ChatShopeeCoId.Services.Presence;
 using Microsoft.VisualBasic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

@@ -1,6 +1,4 @@
 using ChatManagerShared;
-using ChatShopeeCoId.Extensions;
-using ChatShopeeCoId.Services;
 using Newtonsoft.Json;
 using System.Buffers.Text;
 using System.Net.Http;
@@ -8,19 +6,10 @@ using System.Reactive.Linq;
 using System.Web;
 using Websocket.Client;
 using System.Net.Http.Json;
-using ChatShopeeCoId.Services.ChatRoomLoader;
 using System.Runtime.ConstrainedExecution;
 using System.Collections.Concurrent;
-using ChatShopeeCoId.Context;
-using PriorityQueues;
 using Microsoft.VisualBasic;
-using ChatShopeeCoId.Services.AuthParameters;
-using ChatShopeeCoId.Services.ChatRoomLoader.ReadReceipt;
-using ChatShopeeCoId.Extensions.Response.SendGetChangeStateV2Request;
-using ChatShopeeCoId.Extensions.Response.GetMessagesProcess;
-using ChatShopeeCoId.Services.Chat;
 using System.Net.WebSockets;
-using Common;
 
 namespace ChatShopeeCoId
 {

@@ -209,7 +209,7 @@ public partial class ShopeeCoId
             {
                 Id = IdGenerator2.NextId(),
                 CampaignId = camp.Id,
-                ContactId = dataResult.to_id,
+                ContactId = long.Parse(dataResult.to_id),
                 Subject = null,
                 BodyType = isText ? -3 : -1,
                 Body = body,
@@ -220,7 +220,7 @@ public partial class ShopeeCoId
                 Created = DateTime.Now.ToUniversalTime(),
                 Sent = null,
                 Up = DateTime.Now.ToUniversalTime(),
-                ProcessBy = response.account.account_id,
+                ProcessBy = long.Parse(response.account.account_id),
                 Note = null,
             };
 
@@ -263,7 +263,7 @@ public partial class ShopeeCoId
                 accountPhone = response.account.phone,
                 response
             }));
-            SendRabitWeb(sendObj, response.account.account_id);
+            SendRabitWeb(sendObj, long.Parse(response.account.account_id));
         }
         catch (Exception e)
         {
@@ -285,8 +285,8 @@ public partial class ShopeeCoId
             var tenantId = 0;
             var secret = "";
 
-            var toId = message.to_id;
-            var toName = message.user_info.user_name;
+            var toId = message.to_id.ToString();
+            var toName = message.to_user_name;
             var msgContent = message.content.text;
             var msgContentString = JsonConvert.SerializeObject(message.content, new JsonSerializerSettings
             {
@@ -303,29 +303,29 @@ public partial class ShopeeCoId
             {
                 try
                 {
-                    var idxExt = message.content.content_url.LastIndexOf(".");
-                    attach = message.content.content_url.Substring(idxExt);
+                    var idxExt = message.content.url.LastIndexOf(".");
+                    attach = message.content.url.Substring(idxExt);
                     if (attach.Equals(".bin"))
                     {
-                        if (message.content.body.Contains(fileExtensions[0])) // "msg"
+                        if (message.content.text.Contains(fileExtensions[0])) // "msg"
                         {
                             attach = "." + fileExtensions[0];
                         }
-                        else if (message.content.body.Contains(fileExtensions[1])) // "eml"
+                        else if (message.content.text.Contains(fileExtensions[1])) // "eml"
                         {
                             attach = "." + fileExtensions[1];
                         }
-                        else if (message.content.body.Contains(fileExtensions[2])) // "rar"
+                        else if (message.content.text.Contains(fileExtensions[2])) // "rar"
                         {
                             attach = "." + fileExtensions[2];
                         }
                     }
                     else if (attach.Equals(".17"))
                     {
-                        if (message.content.body.Contains(":\\"))
+                        if (message.content.text.Contains(":\\"))
                         {
-                            var inx = message.content.body.LastIndexOf(":\\");
-                            attach = message.content.body.Substring(inx+1, message.content.body.Length - 2);
+                            var inx = message.content.text.LastIndexOf(":\\");
+                            attach = message.content.text.Substring(inx+1, message.content.text.Length - 2);
                         }
                     }
                 }
@@ -336,14 +336,14 @@ public partial class ShopeeCoId
                 attach = ".txt";
             }
             var imgExt = new List<string> { ".jpg", ".jpeg", ".png" };
-            var body = isText ? message.content.body : message.content.content_url;
+            var body = isText ? message.content.text : message.content.url;
             if (attach.Equals(".msg"))
             {
-                body = $"{message.content.body}.msg";
+                body = $"{message.content.text}.msg";
             }
             if (message.content_type is 17)
             {
-                body = $@"<div class=""columns""><div class=""column is-three-quarters"">{WebUtility.HtmlEncode(message.content.body)}</div>
+                body = $@"<div class=""columns""><div class=""column is-three-quarters"">{WebUtility.HtmlEncode(message.content.text)}</div>
                 <div class=""column is-one-quarter""><a class=""button is-light is-rounded is-small mt-5 mb-1
                 hover:bg-neutral-200""> <i class=""material-icons-round animate__animated animate__fadeInDown""
                 style=""font-size: 20px; margin-left: -5px;"">download</i> <span style=""padding: 10px;"">Download</span>
@@ -351,17 +351,17 @@ public partial class ShopeeCoId
             }
             else if (message.content_type is 19)
             {
-                var arrPesan = message.content.body.Split("||");
+                var arrPesan = message.content.text.Split("||");
                 body = $@"{WebUtility.HtmlEncode(arrPesan[0])} <br><br> <i>{WebUtility.HtmlEncode(arrPesan[1])}</i> <hr>";
             }
             else if (message.content_type is 28)
             {
-                var arrPesan = message.content.body.Split("||");
+                var arrPesan = message.content.text.Split("||");
                 body = $@"{arrPesan[1]}";
             }
             else
             {
-                attach = message.content.content_url;
+                attach = message.content.url;
             }
             
             if (body == null)
@@ -386,7 +386,7 @@ public partial class ShopeeCoId
                             {
                                 content_type = message.content_type,
                                 content_url = attach,
-                                body = message.content.body,
+                                body = message.content.text,
                             },
                             from_name = (string)null,
                             to_id = toId,
@@ -400,7 +400,7 @@ public partial class ShopeeCoId
                             source = "device",
                             conversation_id = $"1504:1:{account.PhoneNormal}:{toId}",
                             type = 1,
-                            id = message.msg_id
+                            id = message.id
                         },
                         user = toId,
                         ts = DateTime.Now.Ticks
@@ -531,7 +531,7 @@ public partial class ShopeeCoId
                 + JsonConvert.SerializeObject(new
                 {
                     message,
-                    attachment = message.content.content_url,
+                    attachment = message.content.url,
                     stack = e.StackTrace
                 }));
         }

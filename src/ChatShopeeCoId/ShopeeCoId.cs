@@ -1,6 +1,4 @@
 using ChatManagerShared;
-using ChatManagerShared.Entities;
-using ChatManagerShared.Exceptions;
 using Newtonsoft.Json;
 using Serilog;
 using System.Net.Http.Headers;
@@ -129,7 +127,7 @@ namespace ChatShopeeCoId
             client.StartOrFail();
             client.MessageReceived.Subscribe(msg =>
             {
-                _ = Task.Run(() => ReceiveMessage(msg.Text)).ConfigureAwait(false);
+                _ = Task.Run(() => OnMessageReceived(msg, account)).ConfigureAwait(false);
             });
         }
     }

@@ -148,6 +148,21 @@ namespace ChatShopeeCoId
                 typeValue = value;
             }
         }
+        /// <summary>
+        /// The kind of body as a number; 1, 15 and 16 are text.
+        /// </summary>
+        int contentType;
+        public int content_type
+        {
+            get
+            {
+                return contentType;
+            }
+            set
+            {
+                contentType = value;
+            }
+        }
         int chatTypeInt;
         public int chat_type_int
         {

@@ -1,5 +1,3 @@
-using ChatShopeeCoId.Extensions;
-using ChatShopeeCoId.Services.AdminParameter;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;
