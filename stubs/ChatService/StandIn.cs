@@ -70,11 +70,12 @@ public static class StandIn
             }
         });
 
-        // Plays the buyer: {"from_id", "from_user_name", "type", "text", "url"} pushed to the seller.
+        // Plays the buyer: {"from_id", "from_user_name", "type", "text", "url"} pushed to the seller
+        // (with "to_id" and the seller's own id as "from_id", a message the seller typed elsewhere).
         app.MapPost("/inject", async (HttpRequest request) =>
         {
             var input = (await JsonNode.ParseAsync(request.Body))!.AsObject();
-            var msg = Message((long)input["from_id"], userId, (string)input["from_user_name"] ?? "", "",
+            var msg = Message((long)input["from_id"], (long?)input["to_id"] ?? userId, (string)input["from_user_name"] ?? "", "",
                 (string)input["type"] ?? "", (string)input["text"] ?? "", (string)input["url"] ?? "");
             await Push(msg);
             return Results.Text(msg.ToJsonString(), "application/json");

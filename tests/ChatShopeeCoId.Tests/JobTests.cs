@@ -16,7 +16,7 @@ public class JobTests(ChatHost host)
     }
 
     [Fact]
-    public async Task BuyerMessageReachesWebQueue()
+    public async Task BuyerAndOwnMessagesReachWebQueue()
     {
         var account = host.NewAccount();
         var plugin = host.Start(account);
@@ -25,6 +25,14 @@ public class JobTests(ChatHost host)
         var msg = host.NextWeb(m => m.Detail.Body == "Halo");
         Assert.Equal(ChatHost.Buyer.ToString(), msg.ToId);
         Assert.Equal(account.AccountId, msg.Detail.ProcessBy);
+
+        // Typed by the seller elsewhere: reported as the account's sent chat, by both builders.
+        await host.Post("/inject", JsonContent.Create(new { from_id = ChatHost.UserId, to_id = ChatHost.Buyer, type = "text", text = "Typed" }));
+        for (var i = 0; i < 2; i++)
+        {
+            var sent = host.NextWeb(m => m.Detail.Body == "Typed");
+            Assert.Equal(("sentchat", ChatHost.Buyer, account.AccountId), (sent.Cmd, sent.Detail.ContactId, sent.Detail.ProcessBy));
+        }
         StopAndWait(plugin, account);
     }
 
