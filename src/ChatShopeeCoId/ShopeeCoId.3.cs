@@ -16,21 +16,9 @@ public partial class ShopeeCoId
     {
         try
         {
-            var factory = new ConnectionFactory
-            {
-                HostName = ChatM.Cfg.Rabbit_HostName,
-                Port = ChatM.Rabbit_Port,
-                UserName = ChatM.Rabbit_UserName,
-                Password = ChatM.Rabbit_Password,
-                VirtualHost = "///",
-                AutomaticRecoveryEnabled = true,
-            };
-            ChatM._connection = factory.CreateConnection();
+            ChatM._connection = RabbitFactory().CreateConnection();
             ChatM._channel = ChatM._connection.CreateModel();
-            var args = new Dictionary<string, object>
-                {
-                    { "x-message-ttl", ChatM.RabbitExpired}
-                };
+            var args = RabbitArgs();
             ChatM._channel.QueueDeclare(queue: ChatM.Queue_Web + "." + ChatM.Cfg.Rabbit_Domain,
                                  durable: true,
                                  exclusive: false,
