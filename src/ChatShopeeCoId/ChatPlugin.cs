@@ -28,13 +28,10 @@ public class ChatPlugin : IPlugin
     public void Start(string olxSession)
     {
         var n = new ShopeeCoId();
-        // The session is added only when the Id is new; otherwise the stored entry stays and this
-        // new instance still starts.
+        // The new instance takes the Id's entry, so that Stop, Delete and UpdateBot reach the
+        // session that runs.
         var akunFix = JsonConvert.DeserializeObject<ChatSessions>(olxSession);
-        if (!lstShopee.ContainsKey(akunFix.account.Id.ToString()))
-        {
-            lstShopee.Add(akunFix.account.Id.ToString(), n);
-        }
+        lstShopee[akunFix.account.Id.ToString()] = n;
 
         n.Start(akunFix.account, olxSession);
     }

@@ -32,7 +32,7 @@ namespace ChatShopeeCoId
                     }
 
                     step = 4;
-                    if (message.Text.Length > 1)
+                    if (message.Text.Length > 2)
                     {
                         step = 11;
                         if (message.Text.Substring(0, 3) == Module1.SERT("턓턕텼", 823185703))

@@ -16,10 +16,10 @@ public partial class ShopeeCoId
     {
         try
         {
-            ChatM._connection = RabbitFactory().CreateConnection();
-            ChatM._channel = ChatM._connection.CreateModel();
+            using var connection = RabbitFactory().CreateConnection();
+            using var channel = connection.CreateModel();
             var args = RabbitArgs();
-            ChatM._channel.QueueDeclare(queue: ChatM.Queue_Web + "." + ChatM.Cfg.Rabbit_Domain,
+            channel.QueueDeclare(queue: ChatM.Queue_Web + "." + ChatM.Cfg.Rabbit_Domain,
                                  durable: true,
                                  exclusive: false,
                                  autoDelete: false,
@@ -102,7 +102,7 @@ public partial class ShopeeCoId
             {
                 Logger.Error($"⬐⬣⬠⬠⬫⬶⬃⬡⬡⬭⬷⬬⬶⬄⬣⬫⬮⬧⬦⭢⬱⬶⬧⬲⭢{1}欘欂欘{ex.Message}", "【SendMsgRabb");
             }
-            ChatM._channel.BasicPublish(exchange: "",
+            channel.BasicPublish(exchange: "",
                                  routingKey: ChatM.Queue_Web + "." + ChatM.Cfg.Rabbit_Domain,
                                  basicProperties: null,
                                  body: Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(sendObj)));
@@ -149,7 +149,7 @@ public partial class ShopeeCoId
 
             var isText = dataResult._data.content_type == 1 || dataResult._data.content_type == 15 ||
                          dataResult._data.content_type == 16;
-            var fileExtensions = new List<string> { ".msg", ".eml", "rar" };
+            var fileExtensions = new List<string> { "msg", "eml", "rar" };
             var att = "";
             try
             {
@@ -285,7 +285,7 @@ public partial class ShopeeCoId
 
             var isText = message.content_type == 1 || message.content_type == 15 ||
                          message.content_type == 16;
-            var fileExtensions = new List<string> { ".msg", ".eml", "rar" };
+            var fileExtensions = new List<string> { "msg", "eml", "rar" };
 
             if (!isText)
             {
@@ -313,7 +313,7 @@ public partial class ShopeeCoId
                         if (message.content.text.Contains(":\\"))
                         {
                             var inx = message.content.text.LastIndexOf(":\\");
-                            attach = message.content.text.Substring(inx+1, message.content.text.Length - 2);
+                            attach = message.content.text.Substring(inx+1);
                         }
                     }
                 }
@@ -436,7 +436,7 @@ public partial class ShopeeCoId
                 DataLookupBy = null,
                 ColumnExcel = "",
             };
-            if (!imgExt.Contains(attach.ToLower()) && !isText)
+            if (!isText && !imgExt.Any(x => attach.ToLower().EndsWith(x)))
             {
                 camp.ShortLink = 1;
             }

@@ -124,11 +124,11 @@ namespace ChatShopeeCoId
 
             client.ErrorReconnectTimeout = null;
 
-            client.StartOrFail();
             client.MessageReceived.Subscribe(msg =>
             {
                 _ = Task.Run(() => OnMessageReceived(msg, account)).ConfigureAwait(false);
             });
+            client.StartOrFail().Wait();
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the host program's shared library (ChatManagerShared): the host's settings and
 // notices that the plug-in reads and calls. The host sets these; notices go to the log and are kept.
 using System.Collections.Concurrent;
-using RabbitMQ.Client;
 using Serilog;
 
 namespace ChatManagerShared;
@@ -47,8 +46,6 @@ public static class ChatM
     public static int RabbitExpired;
     public static string Queue_Web;
     public static string Queue_Account;
-    public static IConnection _connection;
-    public static IModel _channel;
     public static User CurrentUser;
 
     public static readonly ConcurrentQueue<Account> SessionExpiredSent = new();

@@ -76,7 +76,7 @@ public static class StandIn
         {
             var input = (await JsonNode.ParseAsync(request.Body))!.AsObject();
             var msg = Message((long)input["from_id"], (long?)input["to_id"] ?? userId, (string)input["from_user_name"] ?? "", "",
-                (string)input["type"] ?? "", (string)input["text"] ?? "", (string)input["url"] ?? "");
+                (string)input["type"] ?? "", (string)input["text"] ?? "", (string)input["url"]);
             await Push(msg);
             return Results.Text(msg.ToJsonString(), "application/json");
         });

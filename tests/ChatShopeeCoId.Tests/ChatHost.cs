@@ -102,6 +102,16 @@ public sealed class ChatHost : IAsyncLifetime
         return found;
     }
 
+    /// <summary>This process's open connections to RabbitMQ, from the system's socket tables.</summary>
+    public static int RabbitConnections()
+    {
+        var mine = Directory.GetFiles("/proc/self/fd").Select(fd => new FileInfo(fd).LinkTarget)
+            .Where(t => t?.StartsWith("socket:[") == true).Select(t => t[8..^1]).ToHashSet();
+        // Columns: remote address:port in hex, state (01 is established), socket inode.
+        return new[] { "/proc/net/tcp", "/proc/net/tcp6" }.SelectMany(File.ReadLines).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+            .Count(c => c[2].EndsWith($":{ChatM.Rabbit_Port:X4}") && c[3] == "01" && mine.Contains(c[9]));
+    }
+
     public void Reply(Account account, RabbitMsg msg) =>
         channel.BasicPublish("", ChatM.Queue_Account + "." + account.Id, null, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(msg)));
 

@@ -33,22 +33,40 @@ public class JobTests(ChatHost host)
             var sent = host.NextWeb(m => m.Detail.Body == "Typed");
             Assert.Equal(("sentchat", ChatHost.Buyer, account.AccountId), (sent.Cmd, sent.Detail.ContactId, sent.Detail.ProcessBy));
         }
+
+        // An image the seller sent elsewhere is not a link, in either report.
+        var image = host.BaseUrl + "/images/a.png";
+        await host.Post("/inject", JsonContent.Create(new { from_id = ChatHost.UserId, to_id = ChatHost.Buyer, type = "", url = image }));
+        for (var i = 0; i < 2; i++)
+            Assert.Equal(0, host.NextWeb(m => m.Detail.Body == image).Data.ShortLink);
         StopAndWait(plugin, account);
     }
 
     [Fact]
-    public void LoginOpensNoSocketWithoutTwoPluginEntries()
+    public void LoginOpensNoSocketWithoutTwoPluginEntriesAndStartFailsWhenTheSocketIsRefused()
     {
         var account = host.NewAccount(plugins: 1);
         host.Start(account, waitLogin: false);
         Thread.Sleep(1500);
         Assert.True(StandIn.Sockets.IsEmpty);
+
+        var url = ChatM.Cfg.Shopee_WsUrl;
+        ChatM.Cfg.Shopee_WsUrl = "ws://127.0.0.1:1/socket";
+        try
+        {
+            Assert.ThrowsAny<Exception>(() => host.Start(host.NewAccount(), waitLogin: false));
+        }
+        finally
+        {
+            ChatM.Cfg.Shopee_WsUrl = url;
+        }
     }
 
     [Fact]
     public async Task RepliesAreSentAndReportedWithTheCrmId()
     {
         var account = host.NewAccount();
+        var connections = ChatHost.RabbitConnections();
         var plugin = host.Start(account);
         var buyer = ChatHost.Buyer.ToString();
 
@@ -66,6 +84,8 @@ public class JobTests(ChatHost host)
         var failed = host.NextWeb(m => m.Data.Id == 31);
         Assert.Contains("404", failed.Detail.Subject);
         StopAndWait(plugin, account);
+        // The reports leave no connection to RabbitMQ open.
+        ChatHost.Until(() => ChatHost.RabbitConnections() == connections);
     }
 
     [Fact]
@@ -93,6 +113,11 @@ public class JobTests(ChatHost host)
         Assert.Single(StandIn.Sockets);
 
         ChatM.Accounts.Add(account);
+        plugin.Stop(json);
+        ChatHost.Until(() => StandIn.Sockets.IsEmpty);
+
+        // Started again, Stop reaches the new session.
+        plugin = host.Start(account);
         plugin.Stop(json);
         ChatHost.Until(() => StandIn.Sockets.IsEmpty);
 
