@@ -25,15 +25,15 @@ public class ChatPlugin : IPlugin
         return Account.Name;
     }
 
-    public void Start(string olxSession)
+    public void Start(string session)
     {
         var n = new ShopeeCoId();
         // The new instance takes the Id's entry, so that Stop, Delete and UpdateBot reach the
         // session that runs.
-        var akunFix = JsonConvert.DeserializeObject<ChatSessions>(olxSession);
+        var akunFix = JsonConvert.DeserializeObject<ChatSessions>(session);
         lstShopee[akunFix.account.Id.ToString()] = n;
 
-        n.Start(akunFix.account, olxSession);
+        n.Start(akunFix.account, session);
     }
 
     public void Stop(string akun)

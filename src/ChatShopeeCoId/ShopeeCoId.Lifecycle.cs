@@ -96,7 +96,7 @@ namespace ChatShopeeCoId
             return SendMsgRabbit(msgId, null, isText, isText ? pesan.content.text : pesan.content?.url, account.AccountId, to.ToString());
         }
 
-        private static void SendRabitWeb(RabbitMsg sendObj, long accountId)
+        private static void SendRabbitWeb(RabbitMsg sendObj, long accountId)
         {
             try
             {
@@ -109,7 +109,7 @@ namespace ChatShopeeCoId
             }
             catch (Exception e)
             {
-                Logger.Error($"SendRabitWeb {accountId}: {e.Message}");
+                Logger.Error($"SendRabbitWeb {accountId}: {e.Message}");
             }
         }
 

@@ -42,19 +42,19 @@ namespace ChatShopeeCoId
                             if (data != null)
                             {
                                 step = 13;
-                                var da = data[1]?.ToString();
-                                if (da != null)
+                                var eventJson = data[1]?.ToString();
+                                if (eventJson != null)
                                 {
                                     step = 14;
-                                    var dt = JsonConvert.DeserializeObject<ShopeeWsMessage>(da);
-                                    if (dt != null)
+                                    var wsMessage = JsonConvert.DeserializeObject<ShopeeWsMessage>(eventJson);
+                                    if (wsMessage != null)
                                     {
                                         step = 15;
-                                        var id = dt.message_content;
-                                        if (id != null)
+                                        var messageContent = wsMessage.message_content;
+                                        if (messageContent != null)
                                         {
                                             step = 16;
-                                            var pesan = JsonConvert.DeserializeObject<ShopeeWsMessageContent>(id);
+                                            var pesan = JsonConvert.DeserializeObject<ShopeeWsMessageContent>(messageContent);
                                             if (pesan != null)
                                             {
                                                 if (pesan.from_id != Session.user.id)

@@ -251,7 +251,7 @@ public partial class ShopeeCoId
                 accountPhone = response.account.phone,
                 response
             }));
-            SendRabitWeb(sendObj, long.Parse(response.account.account_id));
+            SendRabbitWeb(sendObj, long.Parse(response.account.account_id));
         }
         catch (Exception e)
         {
@@ -510,7 +510,7 @@ public partial class ShopeeCoId
                 sendObj.Detail.Body,
             }));
 
-            SendRabitWeb(sendObj, account.AccountId);
+            SendRabbitWeb(sendObj, account.AccountId);
         }
         catch (Exception e)
         {
