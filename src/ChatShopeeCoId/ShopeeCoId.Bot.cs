@@ -15,7 +15,7 @@ namespace ChatShopeeCoId
                 if (account.BotActive == 1)
                 {
                     Logger.Debug(Module1.SERT("", 70334038), account.Name);
-                    Bot = new Chatbot((object)this, account.BotName, account.BotEngine, account.BotEndpoint, account.BotChannel, account.BotUsername, account.BotPassword, account.BotOptions, account.Channel);
+                    Bot = new Chatbot(this, account.BotName, account.BotEngine, account.BotEndpoint, account.BotChannel, account.BotUsername, account.BotPassword, account.BotOptions, account.Channel);
                     RsApi<object> rsApi = await Bot.BotInit();
 
                     Bot2 = Bot;

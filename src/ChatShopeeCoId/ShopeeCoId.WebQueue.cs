@@ -18,12 +18,11 @@ public partial class ShopeeCoId
         {
             using var connection = RabbitFactory().CreateConnection();
             using var channel = connection.CreateModel();
-            var args = RabbitArgs();
             channel.QueueDeclare(queue: ChatM.Queue_Web + "." + ChatM.Cfg.Rabbit_Domain,
                                  durable: true,
                                  exclusive: false,
                                  autoDelete: false,
-                                 arguments: args);
+                                 arguments: RabbitArgs());
             var sendObj = new RabbitMsg();
             try
             {
@@ -105,7 +104,7 @@ public partial class ShopeeCoId
             channel.BasicPublish(exchange: "",
                                  routingKey: ChatM.Queue_Web + "." + ChatM.Cfg.Rabbit_Domain,
                                  basicProperties: null,
-                                 body: Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(sendObj)));
+                                 body: Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(sendObj)));
         }
         catch (Exception ex)
         {
@@ -274,13 +273,6 @@ public partial class ShopeeCoId
             var secret = "";
 
             var toId = message.to_id.ToString();
-            var toName = message.to_user_name;
-            var msgContent = message.content.text;
-            var msgContentString = JsonConvert.SerializeObject(message.content, new JsonSerializerSettings
-            {
-                Formatting = Newtonsoft.Json.Formatting.Indented,
-                NullValueHandling = NullValueHandling.Ignore,
-            });
             var attach = "";
 
             var isText = message.content_type == 1 || message.content_type == 15 ||
@@ -472,7 +464,7 @@ public partial class ShopeeCoId
             //Contact
             var cont = new CampaignContact()
             {
-                Id = message.to_id.AsLong(),
+                Id = message.to_id,
                 Name = null,
                 Phone = null,
                 Email = null,

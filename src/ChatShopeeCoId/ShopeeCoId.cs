@@ -42,13 +42,13 @@ namespace ChatShopeeCoId
                 var session = JsonConvert.DeserializeObject<ShopeeSession>(shopeeSession);
                 if (session != null)
                 {
-                    ShopeeCoId.Session = session;
+                    Session = session;
                 }
                 step = 3;
                 ShopeeChatLogin login = new ShopeeChatLogin()
                 {
-                    token = ShopeeCoId.Session.p_token,
-                    account_id = ShopeeCoId.Session.user.uid,
+                    token = Session.p_token,
+                    account_id = Session.user.uid,
                     app_id = "YOUR_APP_ID"
                 };
                 var payload = JsonConvert.SerializeObject(new object[]

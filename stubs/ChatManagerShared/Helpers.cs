@@ -47,11 +47,6 @@ public static class IdGenerator2
     }
 }
 
-public static class ObjectExtensions
-{
-    public static long AsLong(this object value) => Convert.ToInt64(value);
-}
-
 public class RsApi<T>
 {
     public bool IsError { get; set; }
