@@ -7,7 +7,7 @@ using Xunit;
 namespace ChatShopeeCoId.Tests;
 
 [Collection("chat")]
-public class JobTests(ChatHost host)
+public class ChatPluginTests(ChatHost host)
 {
     private static void StopAndWait(ChatPlugin plugin, Account account)
     {
